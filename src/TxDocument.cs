@@ -15,6 +15,7 @@ using System.Runtime.InteropServices;
 using System.Windows.Forms;
 
 using TalleRia.InterActive.Internal;
+using TalleRia.InterActive.Editor.TextInterface;
 using SmIaInternalTI = TalleRia.Interop.SmIaInternalTI;
 using TextInterface = TalleRia.InterActive.Editor.TextInterface;
 
