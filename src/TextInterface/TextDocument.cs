@@ -252,11 +252,20 @@ namespace TalleRia.InterActive.Editor.TextInterface
 		}
 
 		#region metadata
+		/// <summary>
+		/// The metadata of a file lies in the XML file of the same name with the extension .xml,
+		/// which is the file itself for a metadata file named so, and a file apart for a document.
+		/// </summary>
+		private static string MetaDataFile(string fileName)
+		{
+			return Path.ChangeExtension(fileName, ".xml");
+		}
+
 		public void SaveMetaData(string fileName)
 		{
 			string meta;
 			SaveMetaDataToString(out meta);
-			File.WriteAllText(fileName, meta, Encoding.ASCII);
+			File.WriteAllText(MetaDataFile(fileName), meta, Encoding.ASCII);
 		}
 
 		/// <summary>
@@ -294,7 +303,7 @@ namespace TalleRia.InterActive.Editor.TextInterface
 			areaData = null;
 			try
 			{
-				return LoadMetaDataFromString(File.ReadAllText(fileName, Encoding.ASCII), out areaData);
+				return LoadMetaDataFromString(File.ReadAllText(MetaDataFile(fileName), Encoding.ASCII), out areaData);
 			}
 			catch (IOException)
 			{
