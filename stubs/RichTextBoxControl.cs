@@ -30,6 +30,9 @@ namespace TalleRia.InterActive.Editor.Internal.Tx
 		public RichTextBoxControl(RichTextBox box)
 		{
 			this.box = box;
+			// Mono's RichTextBox miscounts a selection that ends at a soft line break, so lines
+			// are not wrapped.
+			box.WordWrap = false;
 			box.TextChanged += delegate
 			{
 				if (Change != null) Change();
