@@ -20,6 +20,8 @@ namespace TalleRia.InterActive.Editor.Internal.Tx
 		private const string ObjectChar = "\uFFFC";
 		private readonly RichTextBox box;
 		private bool formatSelection;
+		// a colour set while FormatSelection is on, for the text inserted next
+		private Color? insertionColor;
 		private bool allowUndo = true;
 		private bool lockWindowUpdate;
 
@@ -178,7 +180,7 @@ namespace TalleRia.InterActive.Editor.Internal.Tx
 		public bool FormatSelection
 		{
 			get { return formatSelection; }
-			set { formatSelection = value; }
+			set { formatSelection = value; if (!value) insertionColor = null; }
 		}
 
 		public bool LockWindowUpdate
@@ -194,7 +196,17 @@ namespace TalleRia.InterActive.Editor.Internal.Tx
 		public string SelText
 		{
 			get { return box.SelectedText; }
-			set { box.SelectedText = value; }
+			set
+			{
+				int start = box.SelectionStart;
+				box.SelectedText = value;
+				if (insertionColor.HasValue && value.Length > 0)
+				{
+					box.Select(start, value.Length);
+					box.SelectionColor = insertionColor.Value;
+					box.Select(start + value.Length, 0);
+				}
+			}
 		}
 
 		public string Text
@@ -323,7 +335,11 @@ namespace TalleRia.InterActive.Editor.Internal.Tx
 		public uint ForeColor
 		{
 			get { return (uint)ColorTranslator.ToWin32(box.SelectionColor); }
-			set { box.SelectionColor = ColorTranslator.FromWin32((int)value); }
+			set
+			{
+				box.SelectionColor = ColorTranslator.FromWin32((int)value);
+				if (formatSelection) insertionColor = ColorTranslator.FromWin32((int)value);
+			}
 		}
 
 		public uint TextBkColor
