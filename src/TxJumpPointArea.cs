@@ -255,11 +255,11 @@ namespace TalleRia.InterActive.Editor.Internal.Tx
             string txt = ((textRange.GetText() != null) ? (textRange.GetText()) : "");
             TxDocumentLog.Trace("TxJumpPointArea", "GetFieldTextForRemoveMask", "text = \"" + txt + "\"", SmIaErrorLevel.Debug);
 
-            // Without child areas the text is returned as read.
+            // Without child areas the text is returned as read, less its brackets.
             ArrayList children = ((SmIaTextDocumentBase)txDocument).GetChildren(this, null, false);
             if (children == null || children.Count == 0 )
             {
-                return txt;
+                return txt.Trim(new char[] { startTag, endTag });
             }
 
             TxDocumentLog.Trace("TxJumpPointArea", "GetFieldTextForRemoveMask", "children.Count = " + children.Count.ToString() + ";", SmIaErrorLevel.Debug);
