@@ -1,0 +1,161 @@
+using System.IO;
+using System.Reflection;
+using TalleRia.InterActive.Editor.Internal.Tx;
+using TalleRia.InterActive.Editor.TextInterface;
+using Xunit;
+
+/// <summary>Jobs 11 and 12: autotext areas and jump points.</summary>
+public class AutotextTests
+{
+	/// <summary>a document "Dear [...] and [...]." with two jump points</summary>
+	static TxDocument Template(out RichTextBoxControl tx)
+	{
+		TxDocument doc = TestDocument.Create("Dear  and .", out tx);
+		TestDocument.Area(doc, AreaType.JumpPoint, 5, 5);
+		TestDocument.Area(doc, AreaType.JumpPoint, 15, 15);
+		Assert.Equal("Dear [...] and [...].", tx.Text);
+		return doc;
+	}
+
+	static string JumpPoints(TxDocument doc)
+	{
+		string list = "";
+		foreach (TxJumpPointArea jump in doc.GetAreas(AreaType.JumpPoint, true))
+		{
+			list += jump.StartPosition + "-" + jump.EndPosition + " ";
+		}
+		return list;
+	}
+
+	[Fact]
+	public void AutotextFromStringWithBlanksAsAsked()
+	{
+		RichTextBoxControl tx;
+		TxDocument doc = TestDocument.Create("alpha omega", out tx);
+		TxAutotextArea autotext = (TxAutotextArea)TestDocument.Area(doc, AreaType.Autotext, 6, 6);
+		autotext.SetAutotextFromString("fixed", true, true);
+		Assert.Equal("alpha  fixed omega", tx.Text);
+		Assert.Equal(13, tx.SelStart);
+		Assert.False(autotext.HasChanged);
+
+		autotext.Delete(false);
+		Assert.Null(autotext.Range);
+		Assert.Equal("alpha  fixed omega", tx.Text);
+	}
+
+	[Fact]
+	public void AutotextFromMemoryPlacesTwoJumpPointsAndWatchesOnlyItsFixedText()
+	{
+		RichTextBoxControl source;
+		byte[] data, meta;
+		Template(out source).SaveToMemory(out data, out meta);
+
+		RichTextBoxControl tx;
+		TxDocument doc = TestDocument.Create("Hello world", out tx);
+		TxAutotextArea autotext = (TxAutotextArea)TestDocument.Area(doc, AreaType.Autotext, 6, 6);
+		autotext.SetAutotextFromMemory(data, meta, false, false);
+		Assert.Equal("Hello Dear [...] and [...]. world", tx.Text);
+		Assert.Equal("11-16 21-26 ", JumpPoints(doc));
+		Assert.Equal(new[] { 12, 3 }, new[] { tx.SelStart, tx.SelLength });
+		CursorPosition cp = CursorPosition.Outside;
+		object[] args = { cp };
+		object current = typeof(TxAutotextArea).GetMethod("GetCurrentJumpPoint", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(autotext, args);
+		Assert.Equal(new[] { 11, 16 }, new[] { ((TxArea)current).StartPosition, ((TxArea)current).EndPosition });
+		Assert.Equal(CursorPosition.InsideArea, args[0]);
+
+		TestDocument.Type(tx, "Anna");
+		autotext.BuildRangesList();
+		autotext.RefreshHighlighting();
+		Assert.False(autotext.HasChanged);
+		tx.SelStart = 7;
+		TestDocument.Type(tx, "x");
+		Assert.True(autotext.HasChanged);
+
+		autotext.Delete(true);
+		Assert.Equal("Hello  world", tx.Text);
+		Assert.Equal("", JumpPoints(doc));
+	}
+
+	[Fact]
+	public void AutotextFromTxFileWithMetadataAndFromRtfWithout()
+	{
+		RichTextBoxControl source;
+		string file = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+		Template(out source).Save(file + ".tx", file + ".xml");
+		RichTextBoxControl plain;
+		TestDocument.Create("plain", out plain);
+		plain.Save(file + "plain.rtf", FileType.RTF);
+
+		RichTextBoxControl tx;
+		TxDocument doc = TestDocument.Create("ab", out tx);
+		TxAutotextArea autotext = (TxAutotextArea)TestDocument.Area(doc, AreaType.Autotext, 1, 1);
+		autotext.SetAutotext(file + ".tx", file + ".xml", null, false, false);
+		Assert.Equal("aDear [...] and [...]. b", tx.Text);
+		Assert.Equal("6-11 16-21 ", JumpPoints(doc));
+
+		TxAutotextArea other = (TxAutotextArea)TestDocument.Area(doc, AreaType.Autotext, 0, 0);
+		other.SetAutotext(file + "plain.rtf", null, null, false, false);
+		Assert.Equal("plain aDear [...] and [...]. b", tx.Text);
+		Assert.Equal(6, tx.SelStart);
+		Assert.Throws<IaTxException>(() => other.SetAutotext(file + ".missing", null, null, false, false));
+	}
+
+	[Fact]
+	public void HiddenAutotextComesBackAtItsFirstJumpPoint()
+	{
+		RichTextBoxControl source;
+		byte[] data, meta;
+		Template(out source).SaveToMemory(out data, out meta);
+		RichTextBoxControl tx;
+		TxDocument doc = TestDocument.Create("Hello world", out tx);
+		TxAutotextArea autotext = (TxAutotextArea)TestDocument.Area(doc, AreaType.Autotext, 6, 6);
+		autotext.SetAutotextFromMemory(data, meta, false, false);
+
+		autotext.Show(false);
+		Assert.True(autotext.IsHidden());
+		Assert.Equal("Hello world", tx.Text.Replace("  ", " "));
+		autotext.Show(true);
+		Assert.False(autotext.IsHidden());
+		Assert.Equal("Hello Dear [...] and [...]. world", tx.Text);
+		Assert.Equal(new[] { 12, 3 }, new[] { tx.SelStart, tx.SelLength });
+	}
+
+	[Fact]
+	public void JumpPointPlaceholderGoToTypingAndUnmasking()
+	{
+		RichTextBoxControl tx;
+		TxDocument doc = TestDocument.Create("To: ", out tx);
+		TxJumpPointArea jump = (TxJumpPointArea)TestDocument.Area(doc, AreaType.JumpPoint, 4, 4);
+		Assert.Equal("[...]", jump.GetText());
+		jump["SmIaDisplayName"] = "Name";
+		Assert.Equal("To: [Name]", tx.Text);
+		jump.GoTo();
+		Assert.Equal(new[] { 5, 4 }, new[] { tx.SelStart, tx.SelLength });
+		Assert.False(jump.HasChanged);
+
+		tx.SelStart = 5;
+		tx.SelLength = 0;
+		TestDocument.Type(tx, "Mr ");
+		Assert.True(jump.HasChanged);
+		jump.RemoveMask();
+		Assert.Equal("[Mr ]", jump.GetText());
+		Assert.True(jump.InitialStateChanged);
+		jump.GoTo();
+		Assert.Equal(8, tx.SelStart);
+
+		doc.DeleteArea(jump.Id, false);
+		Assert.Equal("To: Mr ", tx.Text);
+		Assert.Null(doc.GetArea(jump.Id));
+	}
+
+	[Fact]
+	public void UntouchedJumpPointIsDeletedWithItsText()
+	{
+		RichTextBoxControl tx;
+		TxDocument doc = TestDocument.Create("To: ", out tx);
+		TxJumpPointArea jump = (TxJumpPointArea)TestDocument.Area(doc, AreaType.JumpPoint, 4, 4);
+		doc.DeleteArea(jump.Id, false);
+		Assert.Equal("To: ", tx.Text);
+		Assert.Null(doc.GetArea(jump.Id));
+	}
+}
