@@ -1480,9 +1480,8 @@ namespace TalleRia.InterActive.Editor.Internal.Tx
 			{
 				
 				TxArea area = (TxArea)GetArea(areaId);
-				// pos is relative to the area, so an area at 10-30 with pos 8 is split at 18, with
-				// the split position included.
-				return SplitArea(area, area.StartPosition + pos, true);
+				// pos is relative to the area, so an area at 10-30 with pos 8 is split at 18.
+				return SplitArea(area, area.StartPosition + pos, includeSplitPosition);
 			}
 		}
 

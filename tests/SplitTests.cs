@@ -24,9 +24,14 @@ public class SplitTests
 		Assert.NotEqual(area.Id, second.Id);
 		Assert.Equal(new[] { 0, 8, 8, 20 }, new[] { area.StartPosition, area.EndPosition, second.StartPosition, second.EndPosition });
 
-		split = doc.SplitArea(second.Id, 4, false);
+		split = doc.SplitArea(second.Id, 4, true);
 		TxArea third = (TxArea)doc.GetArea(split.AreaIds[1]);
 		Assert.Equal(new[] { 8, 12, 12, 20 }, new[] { second.StartPosition, second.EndPosition, third.StartPosition, third.EndPosition });
+		split = doc.SplitArea(third.Id, 4, false);
+		TxArea fourth = (TxArea)doc.GetArea(split.AreaIds[1]);
+		Assert.Equal(new[] { 12, 16, 17, 20 }, new[] { third.StartPosition, third.EndPosition, fourth.StartPosition, fourth.EndPosition });
+		Assert.Null(doc.SplitArea(fourth.Id, 3, false));
+		Assert.Equal(new[] { 17, 19 }, new[] { fourth.StartPosition, fourth.EndPosition });
 	}
 
 	[Fact]
