@@ -17,6 +17,18 @@ public class AutotextTests
 		return doc;
 	}
 
+	/// <summary>the template loaded from memory into an autotext area in "Hello world"</summary>
+	static TxAutotextArea FromMemory(out TxDocument doc, out RichTextBoxControl tx)
+	{
+		RichTextBoxControl source;
+		byte[] data, meta;
+		Template(out source).SaveToMemory(out data, out meta);
+		doc = TestDocument.Create("Hello world", out tx);
+		TxAutotextArea autotext = (TxAutotextArea)TestDocument.Area(doc, AreaType.Autotext, 6, 6);
+		autotext.SetAutotextFromMemory(data, meta, false, false);
+		return autotext;
+	}
+
 	static string JumpPoints(TxDocument doc)
 	{
 		string list = "";
@@ -46,14 +58,9 @@ public class AutotextTests
 	[Fact]
 	public void AutotextFromMemoryPlacesTwoJumpPointsAndWatchesOnlyItsFixedText()
 	{
-		RichTextBoxControl source;
-		byte[] data, meta;
-		Template(out source).SaveToMemory(out data, out meta);
-
 		RichTextBoxControl tx;
-		TxDocument doc = TestDocument.Create("Hello world", out tx);
-		TxAutotextArea autotext = (TxAutotextArea)TestDocument.Area(doc, AreaType.Autotext, 6, 6);
-		autotext.SetAutotextFromMemory(data, meta, false, false);
+		TxDocument doc;
+		TxAutotextArea autotext = FromMemory(out doc, out tx);
 		Assert.Equal("Hello Dear [...] and [...]. world", tx.Text);
 		Assert.Equal("11-16 21-26 ", JumpPoints(doc));
 		Assert.Equal(new[] { 12, 3 }, new[] { tx.SelStart, tx.SelLength });
@@ -103,13 +110,9 @@ public class AutotextTests
 	[Fact]
 	public void HiddenAutotextComesBackAtItsFirstJumpPoint()
 	{
-		RichTextBoxControl source;
-		byte[] data, meta;
-		Template(out source).SaveToMemory(out data, out meta);
 		RichTextBoxControl tx;
-		TxDocument doc = TestDocument.Create("Hello world", out tx);
-		TxAutotextArea autotext = (TxAutotextArea)TestDocument.Area(doc, AreaType.Autotext, 6, 6);
-		autotext.SetAutotextFromMemory(data, meta, false, false);
+		TxDocument doc;
+		TxAutotextArea autotext = FromMemory(out doc, out tx);
 
 		autotext.Show(false);
 		Assert.True(autotext.IsHidden());
