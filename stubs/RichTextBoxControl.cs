@@ -337,8 +337,9 @@ namespace TalleRia.InterActive.Editor.Internal.Tx
 			get { return (uint)ColorTranslator.ToWin32(box.SelectionColor); }
 			set
 			{
-				box.SelectionColor = ColorTranslator.FromWin32((int)value);
-				if (formatSelection) insertionColor = ColorTranslator.FromWin32((int)value);
+				Color colour = ColorTranslator.FromWin32((int)value);
+				box.SelectionColor = colour;
+				if (formatSelection) insertionColor = colour;
 			}
 		}
 

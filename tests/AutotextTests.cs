@@ -64,8 +64,7 @@ public class AutotextTests
 		Assert.Equal("Hello Dear [...] and [...]. world", tx.Text);
 		Assert.Equal("11-16 21-26 ", JumpPoints(doc));
 		Assert.Equal(new[] { 12, 3 }, new[] { tx.SelStart, tx.SelLength });
-		CursorPosition cp = CursorPosition.Outside;
-		object[] args = { cp };
+		object[] args = { CursorPosition.Outside };
 		object current = typeof(TxAutotextArea).GetMethod("GetCurrentJumpPoint", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(autotext, args);
 		Assert.Equal(new[] { 11, 16 }, new[] { ((TxArea)current).StartPosition, ((TxArea)current).EndPosition });
 		Assert.Equal(CursorPosition.InsideArea, args[0]);
