@@ -239,7 +239,7 @@ namespace TalleRia.InterActive.Editor.Internal.Tx
 
 		/// <summary>
 		/// Selects the next match from iStartPos on, or with bit 1 of p set the last match that ends
-		/// before it; returns its position or -1.
+		/// before it; returns its position or -1. A negative start counts as the start of the text.
 		/// </summary>
 		public int Find(string text, int iStartPos, int p)
 		{
@@ -250,7 +250,7 @@ namespace TalleRia.InterActive.Editor.Internal.Tx
 			}
 			else
 			{
-				pos = iStartPos > box.Text.Length ? -1 : box.Text.IndexOf(text, iStartPos, StringComparison.Ordinal);
+				pos = iStartPos > box.Text.Length ? -1 : box.Text.IndexOf(text, Math.Max(iStartPos, 0), StringComparison.Ordinal);
 			}
 			if (pos >= 0)
 			{

@@ -72,6 +72,15 @@ public class SelectionTests
 	}
 
 	[Fact]
+	public void FindTextFromTheTextStart()
+	{
+		RichTextBoxControl tx;
+		TxDocument doc = TestDocument.Create("alpha beta gamma", out tx);
+		Assert.True(doc.FindText("beta", Direction.Forward));
+		Assert.Equal(new[] { 6, 4 }, new[] { tx.SelStart, tx.SelLength });
+	}
+
+	[Fact]
 	public void LocatesAreasAndTextBetweenThem()
 	{
 		RichTextBoxControl tx;
