@@ -331,7 +331,7 @@ namespace TalleRia.InterActive.Editor.Internal.Tx
 					
 					IJumpPointArea jump = (IJumpPointArea)txDocument.InsertAreaAt(AreaType.JumpPoint, newrange, out ISplitInfo splitInfo, out IDeletionInfo delInfo);
 					
-					this.textRange.End = restoreEndPosition;
+					this.textRange.End = restoreEndPosition + txDocument.TX.Text.Length - newTxLen;
 					
 					// The entry's attribute string is parsed into pairs and copied onto the jump
 					// point as string keys and values.

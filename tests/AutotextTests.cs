@@ -83,6 +83,28 @@ public class AutotextTests
 	}
 
 	[Fact]
+	public void TemplateWithAnEmptyJumpPointGrowsTheAutotext()
+	{
+		RichTextBoxControl source;
+		TxDocument template = Template(out source);
+		source.SelStart = 5;
+		source.SelLength = 5;
+		TestDocument.Type(source, "");
+		byte[] data, meta;
+		template.SaveToMemory(out data, out meta);
+		Assert.Equal("Dear  and [...].", source.Text);
+
+		RichTextBoxControl tx;
+		TxDocument doc = TestDocument.Create("Hello world", out tx);
+		TxAutotextArea autotext = (TxAutotextArea)TestDocument.Area(doc, AreaType.Autotext, 6, 6);
+		autotext.SetAutotextFromMemory(data, meta, false, false);
+		Assert.Equal("Hello Dear [...] and [...]. world", tx.Text);
+		Assert.Equal(new[] { 6, 27 }, new[] { autotext.StartPosition, autotext.EndPosition });
+		Assert.Equal("11-16 21-26 ", JumpPoints(doc));
+		Assert.Equal(0, doc.Locked);
+	}
+
+	[Fact]
 	public void AutotextFromTxFileWithMetadataAndFromRtfWithout()
 	{
 		RichTextBoxControl source;
