@@ -527,12 +527,20 @@ namespace TalleRia.InterActive.Editor.Internal.Tx
 		}
 		
 		/// <summary>
-		/// Recomputes the segments from the current jump point positions, in list order. With no
-		/// jump points the list stays empty, so highlighting and snapshots use the whole region.
+		/// Recomputes the segments from the current jump point positions, in list order, after
+		/// dropping the jump points that were deleted (their Range is null). With no jump points
+		/// the list stays empty, so highlighting and snapshots use the whole region.
 		/// </summary>
 		public void BuildRangesList()
 		{
 			ClearRangeList();
+			for (int i = jumpPointList.Count - 1; i >= 0; i--)
+			{
+				if (((TxJumpPointArea)jumpPointList[i]).Range == null)
+				{
+					jumpPointList.RemoveAt(i);
+				}
+			}
 			if (jumpPointList.Count == 0)
 			{
 				return;

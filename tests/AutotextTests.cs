@@ -145,6 +145,27 @@ public class AutotextTests
 	}
 
 	[Fact]
+	public void DeletedJumpPointNoLongerCountsInTheAutotext()
+	{
+		RichTextBoxControl tx;
+		TxDocument doc;
+		TxAutotextArea autotext = FromMemory(out doc, out tx);
+		TxJumpPointArea second = null;
+		foreach (TxJumpPointArea jump in doc.GetAreas(AreaType.JumpPoint, true))
+		{
+			second = jump;
+		}
+		doc.DeleteArea(second.Id, false);
+		Assert.Equal("Hello Dear [...] and . world", tx.Text);
+
+		autotext.BuildRangesList();
+		autotext.Show(false);
+		autotext.Show(true);
+		Assert.Equal("Hello Dear [...] and . world", tx.Text);
+		Assert.Equal(new[] { 12, 3 }, new[] { tx.SelStart, tx.SelLength });
+	}
+
+	[Fact]
 	public void JumpPointPlaceholderGoToTypingAndUnmasking()
 	{
 		RichTextBoxControl tx;
