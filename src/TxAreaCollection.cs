@@ -195,15 +195,18 @@ namespace TalleRia.InterActive.Editor.Internal.Tx
 
 				if ((area.Type & filterOptions.AreaTypes) == area.Type)
 				{
-					if (filterOptions.ExpandDirection == TextInterface.Direction.Backwards)
+					// As in GetFirst, the directions only count with RestrictToSelection, and an
+					// empty area is accepted at the cursor too.
+					bool bEmptyArea = area.StartPosition == area.EndPosition;
+					if (filterOptions.RestrictToSelection && filterOptions.ExpandDirection == TextInterface.Direction.Backwards)
 					{
-						retArea = (area.EndPosition > iSelStart)? area: null;
+						retArea = (area.EndPosition > iSelStart || (bEmptyArea && area.EndPosition == iSelStart))? area: null;
 						if (retArea != null)
 							currentArea = retArea;
 					}
-					else if (filterOptions.ExpandDirection == TextInterface.Direction.Forwards)
+					else if (filterOptions.RestrictToSelection && filterOptions.ExpandDirection == TextInterface.Direction.Forwards)
 					{
-						retArea = (area.StartPosition < iSelStart)? area: null;
+						retArea = (area.StartPosition < iSelStart || (bEmptyArea && area.StartPosition == iSelStart))? area: null;
 						if (retArea != null)
 							currentArea = retArea;
 					}
@@ -351,7 +354,7 @@ namespace TalleRia.InterActive.Editor.Internal.Tx
     ///            area has the same range (start & end) as other areas (default is FALSE)</param>
     public override void Add(TextInterface.Area area, bool asParent)
     {
-			using (new TxDocumentLog(className, "Add", area.Id))
+			using (new TxDocumentLog(className, "Add", area == null ? null : (object)area.Id))
 			{
 			  if (area == null) 
 			  { 

@@ -104,6 +104,13 @@ public class AreaTests
 		Assert.Equal("Dictation 0-4, Hybrid 5-9, Bitmap 10-14", Ranges(forwards));
 		Assert.Equal("Bitmap 10-14, Dictation 20-24", Ranges(backwards));
 		Assert.Equal("Bitmap 10-14", Ranges(doc.GetSelection(AreaType.All)));
+
+		// an empty area at the cursor counts after the first area too; without RestrictToSelection the direction is ignored
+		all.Add(doc.GetFactory().NewArea(doc.GetNextAreaId(), AreaType.Hybrid, doc, doc.RC.CreateRange(20, 20)));
+		tx.SelStart = 20;
+		Assert.Equal("Dictation 0-4, Hybrid 5-9, Bitmap 10-14, Hybrid 20-20", Ranges(forwards));
+		AreaCollection anywhere = all.GetSlave(new AreaCollection.AreaFilterOptions(AreaType.All, false, true, Direction.Backwards, false, null));
+		Assert.Equal("Dictation 0-4, Hybrid 5-9, Bitmap 10-14, Hybrid 20-20, Dictation 20-24", Ranges(anywhere));
 	}
 
 	[Fact]
