@@ -180,11 +180,17 @@ namespace TalleRia.InterActive.Editor.Internal.Tx
 				if (fromPos == textRange.Start && toPos == textRange.End)
 				{
 					SetText(text);
-					SelectFromTo(text.Length, text.Length);
+					SelectFromTo(textRange.End - textRange.Start, textRange.End - textRange.Start);
 				}
 				else if (fromPos == textRange.End)
 				{
-					SetText(textRange.GetText() + text);
+					// A marked area's text already holds its brackets, which SetText adds again.
+					string oldText = textRange.GetText();
+					if (oldText.Length >= 2 && PrepareText(oldText.Substring(1, oldText.Length - 2)) == oldText)
+					{
+						oldText = oldText.Substring(1, oldText.Length - 2);
+					}
+					SetText(oldText + text);
 					SelectFromTo(textRange.GetText().Length, textRange.GetText().Length);
 				}
 				else

@@ -112,7 +112,7 @@ public class TypingTests
 		AppDomainSetup setup = new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory, ConfigurationFile = config };
 		AppDomain domain = AppDomain.CreateDomain("settings", null, setup);
 		domain.DoCallBack(MarkAndColour);
-		Assert.Equal("[1] beta [x]", domain.GetData("text"));
+		Assert.Equal("[1] beta [xy]", domain.GetData("text"));
 		Assert.Equal((uint)10051, domain.GetData("colour"));
 		AppDomain.Unload(domain);
 		File.Delete(config);
@@ -125,6 +125,7 @@ public class TypingTests
 		TestDocument.Area(doc, AreaType.Hybrid, 0, 5);
 		TxDictationArea coloured = (TxDictationArea)doc.GetFactory().NewArea(51, AreaType.Dictation, doc, doc.RC.CreateRange(9, 9));
 		coloured.SetText("x");
+		coloured.SetTextFromTo("y", 3, 3);
 		AppDomain.CurrentDomain.SetData("text", tx.Text);
 		tx.SelStart = 10;
 		tx.SelLength = 1;
