@@ -1149,36 +1149,40 @@ namespace TalleRia.InterActive.Editor.Internal.Tx
 				// while areas are cleaned up, the text is replaced and areas are rebuilt from the
 				// metadata.
 				Locked++;
-
-				// Bugfix 775
-				this.CleanUp(TextInterface.AreaType.All);
-
-				TX.Text = "";
-
-				TX.LoadFromMemory(documentData, false);
-
-				if(metaData != null && metaData.Length != 0)
+				try
 				{
-					AreaData [] areaData = null;
-					// Each byte becomes one char, matching the encoding used by SaveToMemory. The
-					// result of the metadata load is not checked, and areas are rebuilt only when
-					// data came back.
-					char [] buffer = new char [metaData.Length];
-					for (int i=0; i<buffer.Length; i++) 
-					{
-						buffer[i] = (char) metaData[i];
-					}
-					
-					string strMeta = new String(buffer);			
-					LoadMetaDataFromString(strMeta, out areaData);
+					// Bugfix 775
+					this.CleanUp(TextInterface.AreaType.All);
 
-					if (areaData != null) 
+					TX.Text = "";
+
+					TX.LoadFromMemory(documentData, false);
+
+					if(metaData != null && metaData.Length != 0)
 					{
-						Initialize(areaData);
+						AreaData [] areaData = null;
+						// Each byte becomes one char, matching the encoding used by SaveToMemory. The
+						// result of the metadata load is not checked, and areas are rebuilt only when
+						// data came back.
+						char [] buffer = new char [metaData.Length];
+						for (int i=0; i<buffer.Length; i++) 
+						{
+							buffer[i] = (char) metaData[i];
+						}
+					
+						string strMeta = new String(buffer);			
+						LoadMetaDataFromString(strMeta, out areaData);
+
+						if (areaData != null) 
+						{
+							Initialize(areaData);
+						}
 					}
 				}
-				
-				Locked--;
+				finally
+				{
+					Locked--;
+				}
 			}
 		}
 
@@ -1663,82 +1667,87 @@ namespace TalleRia.InterActive.Editor.Internal.Tx
 				// Deletion records are built before the text is removed, because their offsets and
 				// raw text are read from the content as it is before the deletion.
 				Locked++;
-
-				deletionInfo = null;
-
-				ArrayList infoList = new ArrayList();
-				ArrayList finalDelete = new ArrayList(); // Array holding areas which have to be deleted after selection is deleted here..
-
-				int sel = this.txDocument.SelStart;
-				int selPlusLen = this.txDocument.SelStart + this.txDocument.SelLength;
-
-				foreach(TxArea a in (TxAreaCollection)this.GetSelection(TextInterface.AreaType.All))
+				try
 				{
-					// Offsets are relative to each area's own start. For a selection 10..20: an
-					// area at 5-30 records 5..15 and ends the scan, since it holds the whole
-					// selection. An area at 5-15 records 5..10 with the text 10..15, and one at
-					// 15-25 records 0..5 with the text 15..20. An area at 12-18 lies fully inside,
-					// so it is only queued for deletion, with no record.
-					if(a.EndPosition > sel && a.StartPosition < selPlusLen) // ranges overlap
+					deletionInfo = null;
+
+					ArrayList infoList = new ArrayList();
+					ArrayList finalDelete = new ArrayList(); // Array holding areas which have to be deleted after selection is deleted here..
+
+					int sel = this.txDocument.SelStart;
+					int selPlusLen = this.txDocument.SelStart + this.txDocument.SelLength;
+
+					foreach(TxArea a in (TxAreaCollection)this.GetSelection(TextInterface.AreaType.All))
 					{
-						SmIaAreaDeletionInfo info = new SmIaAreaDeletionInfo();
-						info.AreaId = a.Id;
-						info.DeletedFrom = 0;
+						// Offsets are relative to each area's own start. For a selection 10..20: an
+						// area at 5-30 records 5..15 and ends the scan, since it holds the whole
+						// selection. An area at 5-15 records 5..10 with the text 10..15, and one at
+						// 15-25 records 0..5 with the text 15..20. An area at 12-18 lies fully inside,
+						// so it is only queued for deletion, with no record.
+						if(a.EndPosition > sel && a.StartPosition < selPlusLen) // ranges overlap
+						{
+							SmIaAreaDeletionInfo info = new SmIaAreaDeletionInfo();
+							info.AreaId = a.Id;
+							info.DeletedFrom = 0;
 
-						if(a.StartPosition <= sel)	// deleting range starts after start of matching area
-						{							
-							info.DeletedFrom = sel - a.StartPosition;
+							if(a.StartPosition <= sel)	// deleting range starts after start of matching area
+							{							
+								info.DeletedFrom = sel - a.StartPosition;
 
-							if(a.EndPosition >= selPlusLen)
+								if(a.EndPosition >= selPlusLen)
+								{
+									info.DeletedTo = selPlusLen - a.StartPosition;
+									info.RawText = GetRawText(sel, selPlusLen);
+									infoList.Add(info);
+									break; // don't need to search more areas for deletion!
+								}
+								else	// deleting range starts after start of matching area and matching area ends before deleting range does
+								{
+									info.DeletedTo = a.EndPosition - a.StartPosition;
+									info.RawText = GetRawText(sel, a.EndPosition);
+									infoList.Add(info);
+									continue;
+								}
+							} 
+							else if (a.EndPosition >= selPlusLen) 
 							{
 								info.DeletedTo = selPlusLen - a.StartPosition;
-								info.RawText = GetRawText(sel, selPlusLen);
-								infoList.Add(info);
-								break; // don't need to search more areas for deletion!
-							}
-							else	// deleting range starts after start of matching area and matching area ends before deleting range does
-							{
-								info.DeletedTo = a.EndPosition - a.StartPosition;
-								info.RawText = GetRawText(sel, a.EndPosition);
+								info.RawText = GetRawText(a.StartPosition, selPlusLen);
 								infoList.Add(info);
 								continue;
 							}
-						} 
-						else if (a.EndPosition >= selPlusLen) 
-						{
-							info.DeletedTo = selPlusLen - a.StartPosition;
-							info.RawText = GetRawText(a.StartPosition, selPlusLen);
-							infoList.Add(info);
-							continue;
-						}
-						else // area is entirly inside selection
-						{
-							info.DeletedFrom = 0;
-							info.DeletedTo = a.EndPosition - a.StartPosition;
-							info.RawText = GetRawText(a.StartPosition, a.EndPosition);
-							finalDelete.Add(a.Id); // Add Id to "final delete array"
-							continue;
+							else // area is entirly inside selection
+							{
+								info.DeletedFrom = 0;
+								info.DeletedTo = a.EndPosition - a.StartPosition;
+								info.RawText = GetRawText(a.StartPosition, a.EndPosition);
+								finalDelete.Add(a.Id); // Add Id to "final delete array"
+								continue;
+							}
 						}
 					}
-				}
 
-				// delete the selected region from the document
-				txDocument.SelText = "";
+					// delete the selected region from the document
+					txDocument.SelText = "";
 			
-				// The caretaker learns that selPlusLen-sel characters vanished at sel, given as a
-				// negative delta; areas that lay fully inside the selection are deleted only after
-				// the ranges have been updated.
-				this.RC.UpdateRanges(sel,sel-selPlusLen,selPlusLen-sel,true);
+					// The caretaker learns that selPlusLen-sel characters vanished at sel, given as a
+					// negative delta; areas that lay fully inside the selection are deleted only after
+					// the ranges have been updated.
+					this.RC.UpdateRanges(sel,sel-selPlusLen,selPlusLen-sel,true);
 
-				foreach(int i in finalDelete)
-				{
-					this.DeleteArea(i,false);
+					foreach(int i in finalDelete)
+					{
+						this.DeleteArea(i,false);
+					}
+
+					SmIaAreaDeletionInfo [] areaInfo = (SmIaAreaDeletionInfo [])infoList.ToArray(typeof(SmIaAreaDeletionInfo));
+					deletionInfo = new SmIaDeletionInfo(areaInfo);
+
 				}
-
-				SmIaAreaDeletionInfo [] areaInfo = (SmIaAreaDeletionInfo [])infoList.ToArray(typeof(SmIaAreaDeletionInfo));
-				deletionInfo = new SmIaDeletionInfo(areaInfo);
-
-				Locked--;
+				finally
+				{
+					Locked--;
+				}
 			}
 		}
 

@@ -86,6 +86,9 @@ public class DocumentTests
 
 		byte[] empty = new byte[0];
 		Assert.Throws<ArgumentException>(() => doc2.LoadFromMemory(ref empty, ref meta));
+		byte[] junk = { 1, 2, 3 };
+		Assert.ThrowsAny<Exception>(() => doc2.LoadFromMemory(ref junk, ref meta));
+		Assert.Equal(0, doc2.Locked);
 	}
 
 	[Fact]
