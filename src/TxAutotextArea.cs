@@ -73,8 +73,8 @@ namespace TalleRia.InterActive.Editor.Internal.Tx
 	
 		/// <summary>
 		/// Replaces the region text with plain text, highlights it, snapshots it and puts the caret
-		/// after the trailing blank. An empty string leaves the region empty apart from the blanks,
-		/// and no jump points are created here.
+		/// after the trailing blank, or at the region end without one. An empty string leaves the
+		/// region empty apart from the blanks, and no jump points are created here.
 		/// </summary>
 		public void SetAutotextFromString(string text, bool leadingBlank, bool trailingBlank)
 		{
@@ -101,8 +101,9 @@ namespace TalleRia.InterActive.Editor.Internal.Tx
 					InsertLeadingBlank(textRange);
 				}
 
-				// The end position of the inserted blank becomes the caret position.
-				int selpos = InsertTrailingBlank(textRange);
+				// The end position of the inserted blank, or the region end without one, becomes the
+				// caret position.
+				int selpos = trailingBlank ? InsertTrailingBlank(textRange) : textRange.End;
 			
 				txDocument.TX.SelStart = selpos;
 				txDocument.TX.SelLength = 0;
@@ -115,7 +116,7 @@ namespace TalleRia.InterActive.Editor.Internal.Tx
 		/// <summary>
 		/// Loads document bytes into the region, reads the area data from metaData and creates the
 		/// listed jump points. It then moves to the first jump point, or after the trailing blank
-		/// when there is none.
+		/// (the region end without one) when there is none.
 		/// </summary>
 		public void SetAutotextFromMemory(byte[] documentData, byte[] metaData, bool leadingBlank, bool trailingBlank)
 		{
@@ -130,68 +131,73 @@ namespace TalleRia.InterActive.Editor.Internal.Tx
 				}
 
 				txDocument.Locked++;
-				SaveEditorContext();
+				try
+				{
+					SaveEditorContext();
 
-				// The region end is derived from how much the whole document grew. For example,
-				// with 120 characters before, 200 after and Start at 40, End becomes 120.
-				int oldTxLen = txDocument.TX.Text.Length;
-				txDocument.TX.LoadFromMemory(documentData, true);
-				int newTxLen = txDocument.TX.Text.Length;
+					// The region end is derived from how much the whole document grew. For example,
+					// with 120 characters before, 200 after and Start at 40, End becomes 120.
+					int oldTxLen = txDocument.TX.Text.Length;
+					txDocument.TX.LoadFromMemory(documentData, true);
+					int newTxLen = txDocument.TX.Text.Length;
 
-				int diffTxLen = newTxLen-oldTxLen;
-				textRange.End = textRange.Start + diffTxLen;
-				// textRange already has its new end, so its own Update flag is cleared before the
-				// other ranges are told about the inserted span.
-				textRange.Update = false;
-				txDocument.RC.UpdateRanges(textRange.Start, textRange.End-textRange.Start, 0, true);
+					int diffTxLen = newTxLen-oldTxLen;
+					textRange.End = textRange.Start + diffTxLen;
+					// textRange already has its new end, so its own Update flag is cleared before the
+					// other ranges are told about the inserted span.
+					textRange.Update = false;
+					txDocument.RC.UpdateRanges(textRange.Start, textRange.End-textRange.Start, 0, true);
 
-				CheckAndRemoveTrailingNewLine();
+					CheckAndRemoveTrailingNewLine();
 			
-				if (metaData != null && metaData.Length > 0)
-				{
-					AreaData[] array = null;
-					// Each byte becomes one char of the same value in the range 0 to 255, so the
-					// metadata is read as a single-byte string and multi-byte encodings are not
-					// decoded.
-					char[] ch = new char[metaData.Length];
-					for(int i = 0; i < ch.Length; i++)
+					if (metaData != null && metaData.Length > 0)
 					{
-						ch[i] = (char)metaData[i];
+						AreaData[] array = null;
+						// Each byte becomes one char of the same value in the range 0 to 255, so the
+						// metadata is read as a single-byte string and multi-byte encodings are not
+						// decoded.
+						char[] ch = new char[metaData.Length];
+						for(int i = 0; i < ch.Length; i++)
+						{
+							ch[i] = (char)metaData[i];
+						}
+						string meta = new string(ch);
+						txDocument.LoadAreaDataFromString(meta, out array, true);
+						if (array != null)
+						{
+							SetupAutoTextMetaData(array);
+						}
 					}
-					string meta = new string(ch);
-					txDocument.LoadAreaDataFromString(meta, out array, true);
-					if (array != null)
-					{
-						SetupAutoTextMetaData(array);
-					}
-				}
 				
-				// By now rangesList holds the segments around the new jump points, so the snapshot
-				// and the highlighting cover only the fixed text.
-				originalRange = GetSnapShot();
-				RefreshHighlighting();
-				originalBackColor = (int)txDocument.TX.BackColor|(txDocument.VisualisationGuard.AutotextHighlightColor&16777216);
+					// By now rangesList holds the segments around the new jump points, so the snapshot
+					// and the highlighting cover only the fixed text.
+					originalRange = GetSnapShot();
+					RefreshHighlighting();
+					originalBackColor = (int)txDocument.TX.BackColor|(txDocument.VisualisationGuard.AutotextHighlightColor&16777216);
 
-				if (leadingBlank)
-				{
-					InsertLeadingBlank(textRange);
-				}
+					if (leadingBlank)
+					{
+						InsertLeadingBlank(textRange);
+					}
 
-				int selpos = InsertTrailingBlank(textRange);
+					int selpos = trailingBlank ? InsertTrailingBlank(textRange) : textRange.End;
 			
-				RestoreEditorContext();
+					RestoreEditorContext();
 
-				if (jumpPointList.Count > 0)
-				{
-					((TxJumpPointArea)jumpPointList[0]).GoTo();
+					if (jumpPointList.Count > 0)
+					{
+						((TxJumpPointArea)jumpPointList[0]).GoTo();
+					}
+					else
+					{
+						txDocument.TX.SelStart = selpos;
+						txDocument.TX.SelLength = 0;
+					}
 				}
-				else
+				finally
 				{
-					txDocument.TX.SelStart = selpos;
-					txDocument.TX.SelLength = 0;
+					txDocument.Locked--;
 				}
-				
-				txDocument.Locked--;
 			}
 		}
 		
@@ -238,64 +244,69 @@ namespace TalleRia.InterActive.Editor.Internal.Tx
 					TxDocumentLog.Trace("TxAutotextArea", "SetAutotext", "cannot load document: " + fileName.ToString() + ", " + e.ToString(), SmIaErrorLevel.Normal);
 					throw new IaTxException("TxAutotextArea, SetAutotext: cannot load document: " + fileName.ToString() + ", " + e.ToString());
 				}
-				int newTxLen = txDocument.TX.Text.Length;
+				try
+				{
+					int newTxLen = txDocument.TX.Text.Length;
 			
-				int diffTxLen = newTxLen-oldTxLen;
-				textRange.End = textRange.Start + diffTxLen;
-				textRange.Update = false;
-				txDocument.RC.UpdateRanges(textRange.Start, textRange.End-textRange.Start, 0, true);
-				CheckAndRemoveTrailingNewLine();
+					int diffTxLen = newTxLen-oldTxLen;
+					textRange.End = textRange.Start + diffTxLen;
+					textRange.Update = false;
+					txDocument.RC.UpdateRanges(textRange.Start, textRange.End-textRange.Start, 0, true);
+					CheckAndRemoveTrailingNewLine();
 
-				if (leadingBlank)
-				{
-					InsertLeadingBlank(textRange);
-				}
+					if (leadingBlank)
+					{
+						InsertLeadingBlank(textRange);
+					}
 				
-				// Set only when no earlier call has set it, taking the back color that
-				// SaveEditorContext has just given the region.
-				if (originalBackColor == null)
-				{
-					originalBackColor = textRange.BackColor;
-				}
+					// Set only when no earlier call has set it, taking the back color that
+					// SaveEditorContext has just given the region.
+					if (originalBackColor == null)
+					{
+						originalBackColor = textRange.BackColor;
+					}
 
-				if (isAnArea)
-				{
-					// With metaData given, LoadAreaData reads from that value in place of the
-					// loaded file name.
-					fileName = (string)metaData;
-				}
+					if (isAnArea)
+					{
+						// With metaData given, LoadAreaData reads from that value in place of the
+						// loaded file name.
+						fileName = (string)metaData;
+					}
 
-				AreaData[] areaData = null;
-				// Missing metadata is not an error: it is logged at Verbose level and the load
-				// continues without jump points.
-				if (!txDocument.LoadAreaData(fileName, out areaData, true))
-				{
-					 TxDocumentLog.Trace("TxDocument", "SetAutotext", "cannot load area data from file: " + fileName.ToString() + " (maybe file has no metadata)", SmIaErrorLevel.Verbose);
-				}
+					AreaData[] areaData = null;
+					// Missing metadata is not an error: it is logged at Verbose level and the load
+					// continues without jump points.
+					if (!txDocument.LoadAreaData(fileName, out areaData, true))
+					{
+						 TxDocumentLog.Trace("TxDocument", "SetAutotext", "cannot load area data from file: " + fileName.ToString() + " (maybe file has no metadata)", SmIaErrorLevel.Verbose);
+					}
 				
-				if (areaData != null)
-				{
-					SetupAutoTextMetaData(areaData);
-				}
+					if (areaData != null)
+					{
+						SetupAutoTextMetaData(areaData);
+					}
 				
-				originalRange = GetSnapShot();
-				RefreshHighlighting();
+					originalRange = GetSnapShot();
+					RefreshHighlighting();
 
-				int selpos = InsertTrailingBlank(textRange);
+					int selpos = trailingBlank ? InsertTrailingBlank(textRange) : textRange.End;
 			
-				RestoreEditorContext();
+					RestoreEditorContext();
 
-				if (jumpPointList.Count > 0)
-				{
-					((TxJumpPointArea)jumpPointList[0]).GoTo();
+					if (jumpPointList.Count > 0)
+					{
+						((TxJumpPointArea)jumpPointList[0]).GoTo();
+					}
+					else
+					{
+						txDocument.TX.SelStart = selpos;
+						txDocument.TX.SelLength = 0;
+					}
 				}
-				else
+				finally
 				{
-					txDocument.TX.SelStart = selpos;
-					txDocument.TX.SelLength = 0;
+					txDocument.Locked--;
 				}
-				
-				txDocument.Locked--;
 			}
 		}
 		
@@ -577,7 +588,7 @@ namespace TalleRia.InterActive.Editor.Internal.Tx
 		{
 			using (new TxDocumentLog("TxAutotextArea", "GetSnapShot"))
 			{
-				SnapShotRange range = new SnapShotRange(-1, "");
+				SnapShotRange range = new SnapShotRange(0, "");
 				if (rangesList.Count > 0)
 				{
 					foreach(TxRange r in rangesList)

@@ -272,9 +272,8 @@ namespace TalleRia.InterActive.Editor.Internal.Tx
                 TxDocumentLog.Trace("TxJumpPointArea", "GetFieldTextForRemoveMask", "child.Id = " + child.Id.ToString() + "; child.Type = " + child.Type.ToString() + ";" + ((child.Range != null) ? " child.StartPosition = " + child.StartPosition.ToString() + "; child.EndPosition = " + child.EndPosition.ToString() + "; child.Delete = " + child.Range.Delete.ToString() + ";" : "child.Range == null;"), SmIaErrorLevel.Debug);
 
   
-                // Children without a range are skipped and their text stays. Autotext children are
-                // skipped too, so their text is matched like typed text.
-                if (child.Range != null && !(child is TxAutotextArea))
+                // Children without a range are skipped and their text stays.
+                if (child.Range != null)
                 {
                     int childStart = child.StartPosition - this.StartPosition;
 

@@ -604,10 +604,11 @@ namespace TalleRia.InterActive.Editor.Internal.Tx
             else
             {
                 // adjust selection start only if insertion or deletion postition is before current selection start
-                if (iPos < iSelStart)
+                // (iPos is the new End, iPos - iAmount the old one)
+                if (iPos - iAmount < iSelStart)
                 {
                     // Example: a caret at 30 and a range ending at 20 that grew by 3 put the caret
-                    // at 33. A caret before iPos stays where it is, and the stored selection
+                    // at 33. A caret before the range stays where it is, and the stored selection
                     // length is kept.
                     iSelStart += iAmount;
                 }

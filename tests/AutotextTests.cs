@@ -25,7 +25,7 @@ public class AutotextTests
 		Template(out source).SaveToMemory(out data, out meta);
 		doc = TestDocument.Create("Hello world", out tx);
 		TxAutotextArea autotext = (TxAutotextArea)TestDocument.Area(doc, AreaType.Autotext, 6, 6);
-		autotext.SetAutotextFromMemory(data, meta, false, false);
+		autotext.SetAutotextFromMemory(data, meta, false, true);
 		return autotext;
 	}
 
@@ -53,6 +53,12 @@ public class AutotextTests
 		autotext.Delete(false);
 		Assert.Null(autotext.Range);
 		Assert.Equal("alpha  fixed omega", tx.Text);
+
+		doc = TestDocument.Create("alpha omega", out tx);
+		autotext = (TxAutotextArea)TestDocument.Area(doc, AreaType.Autotext, 6, 6);
+		autotext.SetAutotextFromString("fixed", false, false);
+		Assert.Equal("alpha fixedomega", tx.Text);
+		Assert.Equal(11, tx.SelStart);
 	}
 
 	[Fact]
@@ -80,6 +86,14 @@ public class AutotextTests
 		autotext.Delete(true);
 		Assert.Equal("Hello  world", tx.Text);
 		Assert.Equal("", JumpPoints(doc));
+
+		RichTextBoxControl source;
+		byte[] data, meta;
+		Template(out source).SaveToMemory(out data, out meta);
+		doc = TestDocument.Create("Hello world", out tx);
+		TxAutotextArea broken = (TxAutotextArea)TestDocument.Area(doc, AreaType.Autotext, 0, 0);
+		Assert.ThrowsAny<System.Exception>(() => broken.SetAutotextFromMemory(new byte[] { 1, 2, 3 }, meta, false, true));
+		Assert.Equal(0, doc.Locked);
 	}
 
 	[Fact]
@@ -97,7 +111,7 @@ public class AutotextTests
 		RichTextBoxControl tx;
 		TxDocument doc = TestDocument.Create("Hello world", out tx);
 		TxAutotextArea autotext = (TxAutotextArea)TestDocument.Area(doc, AreaType.Autotext, 6, 6);
-		autotext.SetAutotextFromMemory(data, meta, false, false);
+		autotext.SetAutotextFromMemory(data, meta, false, true);
 		Assert.Equal("Hello Dear [...] and [...]. world", tx.Text);
 		Assert.Equal(new[] { 6, 27 }, new[] { autotext.StartPosition, autotext.EndPosition });
 		Assert.Equal("11-16 21-26 ", JumpPoints(doc));
@@ -117,15 +131,20 @@ public class AutotextTests
 		RichTextBoxControl tx;
 		TxDocument doc = TestDocument.Create("ab", out tx);
 		TxAutotextArea autotext = (TxAutotextArea)TestDocument.Area(doc, AreaType.Autotext, 1, 1);
-		autotext.SetAutotext(file + ".tx", file + ".xml", null, false, false);
+		autotext.SetAutotext(file + ".tx", file + ".xml", null, false, true);
 		Assert.Equal("aDear [...] and [...]. b", tx.Text);
 		Assert.Equal("6-11 16-21 ", JumpPoints(doc));
 
 		TxAutotextArea other = (TxAutotextArea)TestDocument.Area(doc, AreaType.Autotext, 0, 0);
-		other.SetAutotext(file + "plain.rtf", null, null, false, false);
+		other.SetAutotext(file + "plain.rtf", null, null, false, true);
 		Assert.Equal("plain aDear [...] and [...]. b", tx.Text);
 		Assert.Equal(6, tx.SelStart);
 		Assert.Throws<IaTxException>(() => other.SetAutotext(file + ".missing", null, null, false, false));
+
+		doc = TestDocument.Create("ab", out tx);
+		other = (TxAutotextArea)TestDocument.Area(doc, AreaType.Autotext, 0, 0);
+		Assert.ThrowsAny<System.Exception>(() => other.SetAutotext(file + "plain.rtf", file + ".xml", null, false, true));
+		Assert.Equal(0, doc.Locked);
 	}
 
 	[Fact]
@@ -191,6 +210,14 @@ public class AutotextTests
 		doc.DeleteArea(jump.Id, false);
 		Assert.Equal("To: Mr ", tx.Text);
 		Assert.Null(doc.GetArea(jump.Id));
+
+		// an autotext inside the jump point is not taken for its placeholder
+		doc = TestDocument.Create("To: ", out tx);
+		jump = (TxJumpPointArea)TestDocument.Area(doc, AreaType.JumpPoint, 4, 4);
+		((TxAutotextArea)TestDocument.Area(doc, AreaType.Autotext, 8, 8)).SetAutotextFromString("a...", false, false);
+		Assert.Equal("To: [...a...]", tx.Text);
+		jump.RemoveMask();
+		Assert.Equal("[a...]", jump.GetText());
 	}
 
 	[Fact]
