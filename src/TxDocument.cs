@@ -1742,7 +1742,6 @@ namespace TalleRia.InterActive.Editor.Internal.Tx
 
 					SmIaAreaDeletionInfo [] areaInfo = (SmIaAreaDeletionInfo [])infoList.ToArray(typeof(SmIaAreaDeletionInfo));
 					deletionInfo = new SmIaDeletionInfo(areaInfo);
-
 				}
 				finally
 				{
