@@ -89,12 +89,9 @@ namespace TalleRia.InterActive.Editor.Internal.Tx
         {
             using(new TxDocumentLog("InternalTxSelection", "HasSelectionChanged"))
             {
-                bool    b;
-
                 // A difference in either value counts as a change. Example: stored 10/0, with the
                 // caret now at 10 and 3 characters selected, gives true.
-                b   = (m_doc.TX.SelStart != start  ||  m_doc.TX.SelLength != len);
-                return b;
+                return (m_doc.TX.SelStart != start  ||  m_doc.TX.SelLength != len);
             }
         }
         #endregion Methods

@@ -339,8 +339,7 @@ namespace TalleRia.InterActive.Editor.Internal.Tx
       TxDocumentLog.MethodTrace(className, "GetEnumerator");
 		// Each call makes a fresh enumerator over the live list with the current FilterOptions, so
 		// adding areas while enumerating shifts indices under it.
-		IEnumerator ret = new TxAreaEnumerator(this.txDocument, this.areaList, base.FilterOptions);
-		return ret;
+		return new TxAreaEnumerator(this.txDocument, this.areaList, base.FilterOptions);
     } // GetEnumerator
 
     /// <summary>

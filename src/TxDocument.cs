@@ -72,9 +72,9 @@ namespace TalleRia.InterActive.Editor.Internal.Tx
 
 		#region internals		
 		/// <summary>Internally defined RTF document type</summary>
-		internal const int RTF_STORAGE_FORMAT = 5; // FileType.RTF
+		internal const int RTF_STORAGE_FORMAT = (int)FileType.RTF;
 		/// <summary>Internally defined TX document type</summary>
-		internal const int TX_STORAGE_FORMAT = 3; // FileType.TX
+		internal const int TX_STORAGE_FORMAT = (int)FileType.TX;
 		#endregion
 
 		#region Get/Set
@@ -150,8 +150,7 @@ namespace TalleRia.InterActive.Editor.Internal.Tx
 			}
 			get 
 			{
-				int iRetVal = this.TX.SelStart;
-				return iRetVal;
+				return this.TX.SelStart;
 			}
 		}
 
@@ -175,8 +174,7 @@ namespace TalleRia.InterActive.Editor.Internal.Tx
 			}
 			get 
 			{
-				int iRetVal = this.TX.SelStart + this.TX.SelLength;
-				return iRetVal;
+				return this.TX.SelStart + this.TX.SelLength;
 			}
 		}
 		#endregion
@@ -720,8 +718,7 @@ namespace TalleRia.InterActive.Editor.Internal.Tx
 					// match, and the method then falls through to restore the saved selection.
 					txDocument.SelLength = 0;
 
-					int flags = TXFindForward;
-					if(txDocument.Find(text,pos,flags) != -1) 
+					if(txDocument.Find(text,pos,TXFindForward) != -1) 
 					{
 						return true;
 					}
@@ -742,8 +739,7 @@ namespace TalleRia.InterActive.Editor.Internal.Tx
 
 					txDocument.SelLength = 0;
 
-					int flags = TXFindBackward;
-					if(txDocument.Find(text,pos,flags) != -1) 
+					if(txDocument.Find(text,pos,TXFindBackward) != -1) 
 					{
 						return true;
 					}
@@ -1105,14 +1101,14 @@ namespace TalleRia.InterActive.Editor.Internal.Tx
 				metaData = null;
 				// The result is cast to byte[]. An empty buffer leaves documentData null;
 				// otherwise it is copied element by element into a new array.
-				object txdoc = TX.SaveToMemory(false);
+				byte[] txdoc = (byte[]) TX.SaveToMemory(false);
 				string strMeta;
-				if(((byte[]) txdoc).Length != 0)
+				if(txdoc.Length != 0)
 				{
-					documentData = new byte [((byte[]) txdoc).Length];
-					for (int i=0; i<((byte[]) txdoc).Length; i++)
+					documentData = new byte [txdoc.Length];
+					for (int i=0; i<txdoc.Length; i++)
 					{
-						documentData [i] = ((byte[]) txdoc) [i];
+						documentData [i] = txdoc [i];
 					}
 				}
 
@@ -1865,22 +1861,20 @@ namespace TalleRia.InterActive.Editor.Internal.Tx
 					iEnd = TxWordBackward(false,iEnd);
 			}
 
-			int iTmp = iEnd;
-
-			if(iBegin < iTmp) 
+			if(iBegin < iEnd) 
 			{
 				// words after
-				if (!(iBegin < 0 || iTmp-iBegin <= 0))
+				if (!(iBegin < 0 || iEnd-iBegin <= 0))
 				{
-					return txDocument.Text.Substring(iBegin, iTmp - iBegin);
+					return txDocument.Text.Substring(iBegin, iEnd - iBegin);
 				}		
 			} 
 			else 
 			{
 				// words before
-				if (!(iTmp < 0 || iBegin-iTmp <= 0))
+				if (!(iEnd < 0 || iBegin-iEnd <= 0))
 				{
-					return txDocument.Text.Substring(iTmp, iBegin - iTmp);
+					return txDocument.Text.Substring(iEnd, iBegin - iEnd);
 				}
 			}
 

@@ -5,7 +5,7 @@ using TalleRia.InterActive.Editor.TextInterface;
 using TalleRia.InterActive.Internal;
 using Xunit;
 
-/// <summary>Jobs 5 and 7: creating areas, and the area collection.</summary>
+/// <summary>Creating areas, and the area collection.</summary>
 public class AreaTests
 {
 	static string Ranges(IEnumerable areas)

@@ -5,7 +5,7 @@ using TalleRia.InterActive.Editor.Internal.Tx;
 using TalleRia.InterActive.Editor.TextInterface;
 using Xunit;
 
-/// <summary>Jobs 13, 14 and 15: dictation area text, bitmap areas, hide and show.</summary>
+/// <summary>Dictation area text, bitmap areas, hide and show.</summary>
 public class AreaTextTests
 {
 	[Fact]

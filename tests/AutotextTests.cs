@@ -4,7 +4,7 @@ using TalleRia.InterActive.Editor.Internal.Tx;
 using TalleRia.InterActive.Editor.TextInterface;
 using Xunit;
 
-/// <summary>Jobs 11 and 12: autotext areas and jump points.</summary>
+/// <summary>Autotext areas and jump points.</summary>
 public class AutotextTests
 {
 	/// <summary>a document "Dear [...] and [...]." with two jump points</summary>

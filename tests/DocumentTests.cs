@@ -6,7 +6,7 @@ using TalleRia.InterActive.Editor.Internal.Tx;
 using TalleRia.InterActive.Editor.TextInterface;
 using Xunit;
 
-/// <summary>Jobs 1 and 2: open, save and load.</summary>
+/// <summary>Open, save and load.</summary>
 public class DocumentTests
 {
 	static string TempFile(string extension)

@@ -2,7 +2,7 @@ using TalleRia.InterActive.Editor.Internal.Tx;
 using TalleRia.InterActive.Editor.TextInterface;
 using Xunit;
 
-/// <summary>Jobs 3, 4 and 6: selection, cursor, find, and locating areas.</summary>
+/// <summary>Selection, cursor, find, and locating areas.</summary>
 public class SelectionTests
 {
 	[Fact]

@@ -5,7 +5,7 @@ using TalleRia.InterActive.Editor.TextInterface;
 using TalleRia.Interop;
 using Xunit;
 
-/// <summary>Jobs 9 and 10: split and tidy areas, surroundings.</summary>
+/// <summary>Split and tidy areas, surroundings.</summary>
 public class SplitTests
 {
 	[Fact]

@@ -6,7 +6,7 @@ using TalleRia.InterActive.Editor.Internal.Tx;
 using TalleRia.InterActive.Editor.TextInterface;
 using Xunit;
 
-/// <summary>Jobs 8, 16 and 17: typing moves areas, locking and visualisation, logging.</summary>
+/// <summary>Typing moves areas, locking and visualisation, logging.</summary>
 public class TypingTests
 {
 	[Fact]
