@@ -13,6 +13,7 @@ namespace TalleRia.InterActive.Editor.Internal.Tx
 	using System.Configuration;
 	using TextDocument  = TalleRia.InterActive.Editor.TextInterface.TextDocument;
 	using IAreaSelection= TalleRia.InterActive.Editor.TextInterface.IAreaSelection;
+	using SmIaErrorLevel= TalleRia.InterActive.Internal.SmIaErrorLevel;
 
 	/// <summary>
 	/// The base class for all RichEdit area types (recommendation: do not implement abstract class directly or
@@ -137,7 +138,7 @@ namespace TalleRia.InterActive.Editor.Internal.Tx
 		{
 			if (doc == null) 
 			{ 
-				TxDocumentLog.Trace(className, "Initialize", "TextDocument is null", 3);
+				TxDocumentLog.Trace(className, "Initialize", "TextDocument is null", SmIaErrorLevel.Error);
 				throw new System.ArgumentNullException("TxArea, Initialize: TextDocument is null" ); 
 			}
 			this.areaId = id;
@@ -149,7 +150,7 @@ namespace TalleRia.InterActive.Editor.Internal.Tx
 			}
 			catch(Exception e)
 			{
-				TxDocumentLog.Trace(className, "TxArea", e.ToString(), 3);
+				TxDocumentLog.Trace(className, "TxArea", e.ToString(), SmIaErrorLevel.Error);
 			}
 			// Assigning through Range flags any earlier range for deletion; without info a fresh
 			// range comes from the document's range collection, otherwise info must be a TxRange
@@ -417,7 +418,7 @@ namespace TalleRia.InterActive.Editor.Internal.Tx
 				relTo > textRange.End ||
 				relTo < textRange.Start)
 			{
-				TxDocumentLog.Trace(className, "SelectText", "Position out of area", 3);
+				TxDocumentLog.Trace(className, "SelectText", "Position out of area", SmIaErrorLevel.Error);
 				throw new IndexOutOfRangeException("Position out of area");
 			}
 
@@ -460,7 +461,7 @@ namespace TalleRia.InterActive.Editor.Internal.Tx
 			if (fromPos < textRange.Start || toPos > textRange.End || fromPos > textRange.End ||
 					toPos < textRange.Start)
 			{
-				TxDocumentLog.Trace(className, "SetText", "Position out of area", 3);
+				TxDocumentLog.Trace(className, "SetText", "Position out of area", SmIaErrorLevel.Error);
 				throw new IndexOutOfRangeException("Selection out of area");
 			}
 

@@ -14,6 +14,7 @@ namespace TalleRia.InterActive.Editor.Internal.Tx
   using TextInterface = TalleRia.InterActive.Editor.TextInterface;
 
   using Helper = TalleRia.InterActive.Internal.Helper;
+  using SmIaErrorLevel = TalleRia.InterActive.Internal.SmIaErrorLevel;
 
   /// <summary>
   /// Walks areaList from index 0 upward, returning areas whose type passes the filter and,
@@ -44,22 +45,22 @@ namespace TalleRia.InterActive.Editor.Internal.Tx
 			{
 			  if (doc == null) 
 			  { 
-			    TxDocumentLog.Trace(className, "TxAreaEnumerator", "TxDocument is null", 3);
+			    TxDocumentLog.Trace(className, "TxAreaEnumerator", "TxDocument is null", SmIaErrorLevel.Error);
 			    throw new System.ArgumentNullException("TxAreaEnumerator: TxDocument is null" ); 
 			  }
 			  if (areas == null) 
 			  { 
-			    TxDocumentLog.Trace(className, "TxAreaEnumerator", "areas array is null", 3);
+			    TxDocumentLog.Trace(className, "TxAreaEnumerator", "areas array is null", SmIaErrorLevel.Error);
 			    throw new System.ArgumentNullException("TxAreaEnumerator: areas array is null" ); 
 			  }
 				if (filterOptions.ExcludeEnclosingAreas)
 				{
-					TxDocumentLog.Trace(className, "TxAreaEnumerator", "filterOptions.ExcludeEnclosingAreas not implemented", 3);
+					TxDocumentLog.Trace(className, "TxAreaEnumerator", "filterOptions.ExcludeEnclosingAreas not implemented", SmIaErrorLevel.Error);
 					throw new NotImplementedException("ExcludeEnclosingAreas not implemented");
 				}
 				if (filterOptions.FurtherOptions != null)
 				{
-					TxDocumentLog.Trace(className, "TxAreaEnumerator", "filterOptions.FurtherOptions not implemented", 3);
+					TxDocumentLog.Trace(className, "TxAreaEnumerator", "filterOptions.FurtherOptions not implemented", SmIaErrorLevel.Error);
 					throw new NotImplementedException("filterOptions.FurtherOptions not implemented");
 				}
 			  this.areaList = areas;
@@ -298,7 +299,7 @@ namespace TalleRia.InterActive.Editor.Internal.Tx
 			  // A null document throws ArgumentNullException and leaves txDocument unset.
 			  if (doc == null) 
 			  {
-			    TxDocumentLog.Trace(className, "Initialize", "TxDocument is null", 3);
+			    TxDocumentLog.Trace(className, "Initialize", "TxDocument is null", SmIaErrorLevel.Error);
 			    throw new System.ArgumentNullException("TxAreaCollection, Initialize: TxDocument is null" );
 			  }
 			  this.txDocument = doc;
@@ -357,7 +358,7 @@ namespace TalleRia.InterActive.Editor.Internal.Tx
 			{
 			  if (area == null) 
 			  { 
-			    TxDocumentLog.Trace(className, "Add", "Area is null", 3);
+			    TxDocumentLog.Trace(className, "Add", "Area is null", SmIaErrorLevel.Error);
 			    throw new System.ArgumentNullException("TxAreaCollection, Add: Area is null" ); 
 			  }		
 			  // The area goes into the id table first; the list insertion below keeps areaList

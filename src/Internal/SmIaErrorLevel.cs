@@ -1,5 +1,5 @@
 /*
- * Level of a log message. Callers give a named level or its number, which converts implicitly.
+ * Level of a log message; callers give one of the named levels.
  */
 namespace TalleRia.InterActive.Internal
 {
