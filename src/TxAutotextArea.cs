@@ -602,7 +602,7 @@ namespace TalleRia.InterActive.Editor.Internal.Tx
 				}
 				else
 				{
-					range.length = (int)(textRange.End - textRange.Start);
+					range.length = textRange.End - textRange.Start;
 					if (textRange.GetText() != null)
 					{
 						range.text = textRange.GetText();

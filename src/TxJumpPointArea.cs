@@ -138,7 +138,7 @@ namespace TalleRia.InterActive.Editor.Internal.Tx
 
                 // TxRange.GetText returns null for an empty range, so the null is mapped to ""
                 // before the test.
-                if (((((textRange.GetText()) != null) ? (textRange.GetText()) : "") == ""))
+                if (((textRange.GetText() != null) ? textRange.GetText() : "") == "")
                 {
                     textRange.SetText(originalRange.text);
                 }
@@ -252,11 +252,11 @@ namespace TalleRia.InterActive.Editor.Internal.Tx
         {
             TxDocumentLog.Trace("TxJumpPointArea", "GetFieldTextForRemoveMask", "Area Start= " + StartPosition.ToString() + "; End=" + EndPosition.ToString() + "; Id=" + areaId.ToString() + ";", SmIaErrorLevel.Debug);
 
-            string txt = ((textRange.GetText() != null) ? (textRange.GetText()) : "");
+            string txt = (textRange.GetText() != null) ? textRange.GetText() : "";
             TxDocumentLog.Trace("TxJumpPointArea", "GetFieldTextForRemoveMask", "text = \"" + txt + "\"", SmIaErrorLevel.Debug);
 
             // Without child areas the text is returned as read, less its brackets.
-            ArrayList children = ((SmIaTextDocumentBase)txDocument).GetChildren(this, null, false);
+            ArrayList children = txDocument.GetChildren(this, null, false);
             if (children == null || children.Count == 0 )
             {
                 return txt.Trim(new char[] { startTag, endTag });
@@ -428,9 +428,9 @@ namespace TalleRia.InterActive.Editor.Internal.Tx
                 if (jp[0] != startTag)
                 {
                     jp = startTag + jp;
-                    ((SmIaTextDocumentBase)txDocument).StoreSelection();
+                    txDocument.StoreSelection();
                     textRange.SetText(jp);
-                    ((SmIaTextDocumentBase)txDocument).RestoreSelection();
+                    txDocument.RestoreSelection();
                     TxDocumentLog.Trace("TxJumpPointArea", "CheckTags", "startTag restored. Text=\"" + jp + "\"; Id=" + areaId.ToString() + ";", SmIaErrorLevel.Debug);
                 }
 
@@ -439,9 +439,9 @@ namespace TalleRia.InterActive.Editor.Internal.Tx
                 if (jp[jp.Length - 1] != endTag)
                 {
                     jp = jp + endTag;
-                    ((SmIaTextDocumentBase)txDocument).StoreSelection();
+                    txDocument.StoreSelection();
                     textRange.SetText(jp);
-                    ((SmIaTextDocumentBase)txDocument).RestoreSelection();
+                    txDocument.RestoreSelection();
                     TxDocumentLog.Trace("TxJumpPointArea", "CheckTags", "endTag restored. Text=\"" + jp + "\"; Id=" + areaId.ToString() + ";", SmIaErrorLevel.Debug);
                 }
             }
