@@ -180,7 +180,7 @@ namespace TalleRia.InterActive.Editor.Internal.Tx
 				if (fromPos == textRange.Start && toPos == textRange.End)
 				{
 					SetText(text);
-					SelectFromTo(textRange.End - textRange.Start, textRange.End - textRange.Start);
+					SelectFromTo(textRange.Length, textRange.Length);
 				}
 				else if (fromPos == textRange.End)
 				{
